@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using com.unity3d.player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -23,7 +24,7 @@ public static class Program
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
             var parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            while (parts.Length > 1 && clock < float.Parse(parts[0]) - Step / 2 && !Engine.QuitRequested)
+            while (parts.Length > 1 && clock < float.Parse(parts[0], CultureInfo.InvariantCulture) - Step / 2 && !Engine.QuitRequested)
             {
                 Frame();
             }
@@ -59,7 +60,7 @@ public static class Program
             builtScene = SceneManager.GetActiveScene().buildIndex;
             var manager = new GameObject("SDKManager").AddComponent<SDKManager>();
             manager.symbol = inspector[0];
-            manager.backButtonCooldown = float.Parse(inspector[1]);
+            manager.backButtonCooldown = float.Parse(inspector[1], CultureInfo.InvariantCulture);
             new GameObject("InGameUi").AddComponent<UiManager>();
         }
         Engine.Frame(Step, keysDown);
