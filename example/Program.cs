@@ -51,8 +51,8 @@ public static class Program
         }
     }
 
-    // A scene that has just become active is filled as each level scene of the game is, so the
-    // next level's copy of SDKManager meets the duplicate check.
+    // Each newly active scene is filled as the game's levels are, so the next level's copy of
+    // SDKManager meets the duplicate check.
     static void Frame(params KeyCode[] keysDown)
     {
         if (SceneManager.GetActiveScene().buildIndex != builtScene)

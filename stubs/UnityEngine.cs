@@ -76,8 +76,7 @@ public static class Engine
     // Unity calls a script's messages by name, private ones too.
     internal static void Send(object target, string method, params object[] args)
     {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic
-            | BindingFlags.DoNotWrapExceptions;
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         target.GetType().GetMethod(method, flags)?.Invoke(target, args);
     }
 }
@@ -240,18 +239,17 @@ public class AndroidJavaObject : IDisposable
 
     public FieldType GetStatic<FieldType>(string fieldName)
     {
-        var field = type.GetField(fieldName) ?? throw new MissingFieldException(fieldName);
+        var field = type.GetField(fieldName);
         return Wrap<FieldType>(field.GetValue(null));
     }
 
     public void Dispose() { }
 
-    // As in JNI, a missing member fails, and a handle passed as an argument arrives as the object it wraps.
+    // As in JNI, a handle passed as an argument arrives as the object it wraps.
     object Invoke(string methodName, object self, object[] args)
     {
         var method = type.GetMethods().FirstOrDefault(m => m.Name == methodName
-            && m.IsStatic == (self == null) && m.GetParameters().Length == args.Length)
-            ?? throw new MissingMethodException(methodName);
+            && m.IsStatic == (self == null) && m.GetParameters().Length == args.Length);
         return method.Invoke(self, args.Select(a => a is AndroidJavaObject o ? o.target : a).ToArray());
     }
 
@@ -266,6 +264,5 @@ public class AndroidJavaObject : IDisposable
 /// </summary>
 public class AndroidJavaClass : AndroidJavaObject
 {
-    public AndroidJavaClass(string className) : base(typeof(Engine).Assembly.GetType(className)
-        ?? throw new TypeLoadException(className), null) { }
+    public AndroidJavaClass(string className) : base(typeof(Engine).Assembly.GetType(className), null) { }
 }
