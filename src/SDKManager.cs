@@ -22,9 +22,14 @@ public class SDKManager : MonoBehaviour
 
     public static SDKManager GetInstance()
     {
+        // The scene's manager holds the store symbol, so it is found even before its Awake.
         if (instance == null)
         {
-            instance = new SDKManager();
+            instance = FindObjectOfType<SDKManager>();
+            if (instance == null)
+            {
+                instance = new GameObject("SDKManager").AddComponent<SDKManager>();
+            }
         }
         return instance;
     }
@@ -34,8 +39,8 @@ public class SDKManager : MonoBehaviour
         // GameObject.Find or UnitySendMessage, always reaches "SDKManager".
         gameObject.name = "SDKManager";
         // Unity's bool check treats a destroyed instance as absent, so a fresh copy can take over
-        // after the old one is gone.
-        if (instance)
+        // after the old one is gone. GetInstance may find this one first.
+        if (instance && instance != this)
         {
             DestroyImmediate(gameObject);
             return;

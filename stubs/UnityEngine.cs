@@ -12,7 +12,7 @@ namespace UnityEngine;
 /// </summary>
 public static class Engine
 {
-    // Each printed line is kept here too, so tests can read what happened.
+    // Each printed line is kept too, for tests to read.
     public static readonly List<string> Log = new();
     public static bool QuitRequested { get; internal set; }
 
@@ -103,6 +103,9 @@ public class Object
             Engine.objects.Remove(gameObject);
         }
     }
+
+    public static T FindObjectOfType<T>() where T : Object => Engine.objects.SelectMany(o => o.components)
+        .OfType<T>().FirstOrDefault();
 
     public static void DontDestroyOnLoad(Object target)
     {

@@ -55,6 +55,9 @@ public class SDKManagerTests
         Assert.True(first);
         Assert.Same(first.gameObject, GameObject.Find("SDKManager"));
         Assert.Same(first, SDKManager.GetInstance());
+        // With none in the scene, a call makes one there.
+        Engine.Reset();
+        Assert.Same(SDKManager.GetInstance(), GameObject.Find("SDKManager").GetComponent<SDKManager>());
     }
 
     [Fact]
