@@ -154,13 +154,11 @@ public class SDKManager : MonoBehaviour
                     this.ao.Call("runOnUiThread", new AndroidJavaRunnable(delegate
                     {
                         makeToast
-                            .CallStatic<AndroidJavaObject>("makeText", new object[]
-                        {
-                        this.ao,
-                        "再按一次退出",
-                        makeToast.GetStatic<int>("LENGTH_SHORT")
-                        })
-                            .Call("show", new object[0]);
+                            .CallStatic<AndroidJavaObject>("makeText",
+                                this.ao,
+                                "再按一次退出",
+                                makeToast.GetStatic<int>("LENGTH_SHORT"))
+                            .Call("show");
                     }));
                 }
             }
@@ -287,13 +285,11 @@ public class SDKManager : MonoBehaviour
             AndroidJavaClass makeToast = new AndroidJavaClass("android.widget.Toast");
             this.ao.Call("runOnUiThread", new AndroidJavaRunnable(delegate {
                 makeToast
-                    .CallStatic<AndroidJavaObject>("makeText", new object[]
-                {
-                    this.ao,
-                    "广告未准备好，请稍后再试！",
-                    makeToast.GetStatic<int>("LENGTH_SHORT")
-                })
-                    .Call("show", new object[0]);
+                    .CallStatic<AndroidJavaObject>("makeText",
+                        this.ao,
+                        "广告未准备好，请稍后再试！",
+                        makeToast.GetStatic<int>("LENGTH_SHORT"))
+                    .Call("show");
             }));
 
             videoState = "";
