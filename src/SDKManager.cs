@@ -148,16 +148,16 @@ public class SDKManager : MonoBehaviour
                 backButtonTimer = 0.0f;
                 if (Application.platform == RuntimePlatform.Android)
                 {
-                    AndroidJavaClass makeToast = new AndroidJavaClass("android.widget.Toast");
+                    AndroidJavaClass toastClass = new AndroidJavaClass("android.widget.Toast");
                     // The toast is built on the UI thread because Android widgets must be created
                     // there.
                     this.ao.Call("runOnUiThread", new AndroidJavaRunnable(delegate
                     {
-                        makeToast
+                        toastClass
                             .CallStatic<AndroidJavaObject>("makeText",
                                 this.ao,
                                 "再按一次退出",
-                                makeToast.GetStatic<int>("LENGTH_SHORT"))
+                                toastClass.GetStatic<int>("LENGTH_SHORT"))
                             .Call("show");
                     }));
                 }
@@ -282,13 +282,13 @@ public class SDKManager : MonoBehaviour
         // message per request, and a later completion then grants no skip.
         if(videoState == "跳过")
         {
-            AndroidJavaClass makeToast = new AndroidJavaClass("android.widget.Toast");
+            AndroidJavaClass toastClass = new AndroidJavaClass("android.widget.Toast");
             this.ao.Call("runOnUiThread", new AndroidJavaRunnable(delegate {
-                makeToast
+                toastClass
                     .CallStatic<AndroidJavaObject>("makeText",
                         this.ao,
                         "广告未准备好，请稍后再试！",
-                        makeToast.GetStatic<int>("LENGTH_SHORT"))
+                        toastClass.GetStatic<int>("LENGTH_SHORT"))
                     .Call("show");
             }));
 
